@@ -11,7 +11,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices.I
         /// Returns the image bytes paired with a string; null type or format leaves the choice to
         /// the implementation.
         /// </summary>
-        Task<(byte[], string)> GetBarcodeImage(string type = null, string format = null);
+        Task<(byte[] image, string contentType)> GetBarcodeImage(string type = null, string format = null);
 
         Task<string> GetBarcodeHtml(string lng = null, string lngHeader = null);
     }
