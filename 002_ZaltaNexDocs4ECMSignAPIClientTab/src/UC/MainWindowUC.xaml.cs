@@ -19,5 +19,15 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.TabletLink.UC
             // Width is set once on load; later resizes of the control do not update it.
             webBrowser.Width = userControl.ActualWidth+16;
         }
+
+        private void notifyIcon_TrayMouseDoubleClick(object sender, RoutedEventArgs routedEventArgs)
+        {
+            ((App)Application.Current).ShowMainWindow();
+        }
+
+        private void exitMenuItem_Click(object sender, RoutedEventArgs routedEventArgs)
+        {
+            ((App)Application.Current).ExitApplication();
+        }
     }
 }
