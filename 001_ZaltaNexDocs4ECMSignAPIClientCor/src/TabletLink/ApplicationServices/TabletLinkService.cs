@@ -29,7 +29,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
     /// </summary>
     public TabletLinkService()
     {
-      _hostEnvironment = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+      _hostEnvironment = AppContext.BaseDirectory;
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
       Log.Info(_logTitle + " -> lng '" + (string.IsNullOrEmpty(lng) ? "EMPTY" : lng) + "'.");
       Log.Info(_logTitle + " -> lngHeader '" + (string.IsNullOrEmpty(lngHeader) ? "EMPTY" : lngHeader) + "'.");
 
-      string lngFolder = _hostEnvironment + "\\Localization";
+      string lngFolder = Path.Combine(_hostEnvironment, "Localization");
 
       if (!string.IsNullOrEmpty(lng) && lng.StartsWith("en-"))
       {
@@ -174,7 +174,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
 
       if (!string.IsNullOrEmpty(lng))
       {
-        lngFilePath = lngFolder + "\\" + lng + ".json";
+        lngFilePath = Path.Combine(lngFolder, lng + ".json");
       }
 
       if (!File.Exists(lngFilePath) || string.IsNullOrEmpty(lng))
@@ -183,7 +183,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
             .Select(StringWithQualityHeaderValue.Parse)
             .OrderByDescending(s => s.Quality ?? 1);
 
-        lngFilePath = lngFolder + "\\en.json";
+        lngFilePath = Path.Combine(lngFolder, "en.json");
 
         if (acceptLanguageList != null)
         {
@@ -191,14 +191,15 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
           {
             if(item.Value.StartsWith("en-"))
             {
-              lngFilePath = lngFolder + "\\en.json";
+              lngFilePath = Path.Combine(lngFolder, "en.json");
               break;
             }
             else
             {
-              lngFilePath = lngFolder + "\\" + item.Value + ".json";
-              if (File.Exists(lngFilePath))
+              string itemFilePath = Path.Combine(lngFolder, item.Value + ".json");
+              if (File.Exists(itemFilePath))
               {
+                lngFilePath = itemFilePath;
                 break;
               }
             }
