@@ -56,6 +56,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Tests
 
         [Theory]
         [InlineData("dlg?lng=it", null, Italian)]
+        [InlineData("dlg?lng=../appsettings", null, English)]
         [InlineData("dlg", "fr-FR, it;q=0.9, en;q=0.8", Italian)]
         [InlineData("dlg", "en-GB, it;q=0.9", English)]
         [InlineData("dlg", "fr-FR,fr;q=0.9", English)]

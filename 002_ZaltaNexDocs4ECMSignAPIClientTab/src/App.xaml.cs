@@ -187,7 +187,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.TabletLink
                 Log.Info("User: " + _appUser + " -> Start web host");
                 await _webHost.StartAsync();
                 Log.Info("User: " + _appUser + " -> Web host started");
-                _isWebHostUp = true;
+                _isWebHostUp = _webHost != null;
             }
             catch (Exception ex)
             {

@@ -107,7 +107,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
         };
 
         Log.Info(_logTitle + " -> BarodeWriter Write Start");
-        Bitmap writeBitmap = barcode.Write(GetSystemUniqueIdentifier());
+        using Bitmap writeBitmap = barcode.Write(GetSystemUniqueIdentifier());
         Log.Info(_logTitle + " -> BarodeWriter Write End");
 
         Log.Info(_logTitle + " -> ImageToByte2 Start");
@@ -174,7 +174,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
 
       if (!string.IsNullOrEmpty(lng))
       {
-        lngFilePath = Path.Combine(lngFolder, lng + ".json");
+        lngFilePath = Path.Combine(lngFolder, Path.GetFileName(lng) + ".json");
       }
 
       if (!File.Exists(lngFilePath) || string.IsNullOrEmpty(lng))
