@@ -5,7 +5,7 @@ using System.Net.NetworkInformation;
 namespace DeviceId.Components
 {
     /// <summary>
-    /// The MAC addresses of this machine's network adapters, the loopback adapter left out.
+    /// The MAC addresses of this machine's network adapters, leaving out loopback and empty or all-zero addresses.
     /// </summary>
     public class NetworkAdapterDeviceIdComponent
     {
