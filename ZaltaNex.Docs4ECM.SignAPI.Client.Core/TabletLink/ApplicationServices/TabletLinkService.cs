@@ -84,9 +84,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
       }
 
       Log.Info(_logTitle + " -> SetContentType Start");
-      (string contentType, object format) imageFormat = SetContentType(format);
-      string imageContentType = imageFormat.contentType;
-      object imageFormatValue = imageFormat.format;
+      (string imageContentType, object imageFormatValue) = SetContentType(format);
       Log.Info(_logTitle + " -> SetContentType End");
 
       Log.Info(string.Format("{0} -> Width set to: '{1}'", _logTitle, width));
@@ -208,12 +206,8 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
       }
 
       Log.Info(_logTitle + " -> GetBarcodeImage start.");
-      (byte[] image, string contentType) = await GetBarcodeImage();
+      (byte[] imageBytes, string imageContentType) = await GetBarcodeImage();
       Log.Info(_logTitle + " -> GetBarcodeImage end.");
-
-      byte[] imageBytes = image;
-
-      string imageContentType = contentType;
 
       Log.Info(_logTitle + " -> Load localization file: '" + lngFilePath + "'");
       var tempValues = JsonHelper.GetKeyValuePairs(lngFilePath);
