@@ -22,14 +22,14 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
   {
     internal static readonly log4net.ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-    private string _hostEnvironment;
+    private string _contentRootPath;
 
     /// <summary>
     /// TabletLinkService builder
     /// </summary>
     public TabletLinkService()
     {
-      _hostEnvironment = AppContext.BaseDirectory;
+      _contentRootPath = AppContext.BaseDirectory;
     }
 
     /// <summary>
@@ -108,9 +108,9 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
         using Bitmap writeBitmap = barcode.Write(GetSystemUniqueIdentifier());
         Log.Info(_logTitle + " -> BarodeWriter Write End");
 
-        Log.Info(_logTitle + " -> ImageToByte2 Start");
-        byte[] imageBytes = ImageToByte2(writeBitmap, imageFormatValue as ImageFormat);
-        Log.Info(_logTitle + " -> ImageToByte2 End");
+        Log.Info(_logTitle + " -> ImageToBytes Start");
+        byte[] imageBytes = ImageToBytes(writeBitmap, imageFormatValue as ImageFormat);
+        Log.Info(_logTitle + " -> ImageToBytes End");
 
         Log.Info(_logTitle + " -> imageBytes: " + (imageBytes.Length > 0 ? "BYTES PROVIDED" : "NO CONTENT"));
         Log.Info(_logTitle + " -> End.");
@@ -161,7 +161,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
       Log.Info(_logTitle + " -> lng '" + (string.IsNullOrEmpty(lng) ? "EMPTY" : lng) + "'.");
       Log.Info(_logTitle + " -> lngHeader '" + (string.IsNullOrEmpty(lngHeader) ? "EMPTY" : lngHeader) + "'.");
 
-      string lngFolder = Path.Combine(_hostEnvironment, "Localization");
+      string lngFolder = Path.Combine(_contentRootPath, "Localization");
 
       if (!string.IsNullOrEmpty(lng) && lng.StartsWith("en-"))
       {
@@ -210,7 +210,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
       Log.Info(_logTitle + " -> GetBarcodeImage end.");
 
       Log.Info(_logTitle + " -> Load localization file: '" + lngFilePath + "'");
-      var tempValues = JsonHelper.GetKeyValuePairs(lngFilePath);
+      var localizationValues = JsonHelper.GetKeyValuePairs(lngFilePath);
       Log.Info(_logTitle + " -> localization loaded");
 
       Log.Info(_logTitle + " -> write HTML start");
@@ -218,7 +218,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
 
       sb.Append("<!DOCTYPE html><head><meta charset=\"utf-8\"/></head><body>");
       sb.Append("<div>");
-      sb.Append(tempValues["PairingInfoText"]);
+      sb.Append(localizationValues["PairingInfoText"]);
       sb.Append("<center><img src=\"data:");
       sb.Append(imageContentType);
       sb.Append(";base64,");
@@ -265,7 +265,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.Core.TabletLink.ApplicationServices
       return strCollection[0];
     }
 
-    private static byte[] ImageToByte2(Image img, ImageFormat imageFormat)
+    private static byte[] ImageToBytes(Image img, ImageFormat imageFormat)
     {
       using (MemoryStream ms = new MemoryStream())
       {
