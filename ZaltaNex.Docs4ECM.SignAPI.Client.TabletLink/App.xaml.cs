@@ -163,7 +163,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.TabletLink
             {
                 Log.Info("User: " + _appUser + " -> Bind web host");
                 string contentRootPath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
-                var fileInfo = contentRootPath + "\\log4net.config";
+                var log4netConfigPath = contentRootPath + "\\log4net.config";
 
                 // Rebuilt each time because a disposed host cannot be started again.
                 _webHost = Host.CreateDefaultBuilder()
@@ -174,7 +174,7 @@ namespace ZaltaNex.Docs4ECM.SignAPI.Client.TabletLink
                     })
                     .ConfigureLogging((webHostBuilderContext, loggingBuilder) =>
                     {
-                        loggingBuilder.AddLog4Net(fileInfo);
+                        loggingBuilder.AddLog4Net(log4netConfigPath);
                     })
                     .ConfigureAppConfiguration((config) =>
                     {
